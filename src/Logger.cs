@@ -67,11 +67,12 @@ namespace RemoteExchClient
             string val = "";
             try
             {
-                RegistryKey NOde;
-                NOde = node.OpenSubKey(nodepath);
-                // A missing subkey leaves NOde null, so GetValue throws and the catch returns the
-                // default.
-                val = Convert.ToString(NOde.GetValue(keyname));
+                using (RegistryKey NOde = node.OpenSubKey(nodepath))
+                {
+                    // A missing subkey leaves NOde null, so GetValue throws and the catch returns the
+                    // default.
+                    val = Convert.ToString(NOde.GetValue(keyname));
+                }
 
             }
 
@@ -98,7 +99,7 @@ namespace RemoteExchClient
 
             // The date has its dashes removed, giving one file per day such as
             // RBSExchange2007_20240131.log.
-            string strFile = strCurPath + @"RBSExchange2007_" + DateTime.Now.ToString("yyyy-MM-dd").Replace("-", "") + ".log";
+            string strFile = Path.Combine(strCurPath, @"RBSExchange2007_" + DateTime.Now.ToString("yyyy-MM-dd").Replace("-", "") + ".log");
                 
             try
             {
@@ -111,10 +112,10 @@ namespace RemoteExchClient
 
                     // Opened in append mode so that each call adds to the day's file rather than
                     // overwriting it.
-                    StreamWriter sw = new StreamWriter(strFile, true);
-                    sw.Write(t.ToShortDateString() + " " + t.ToLongTimeString() + " : " + strMessage + Environment.NewLine);
-                    sw.Close();
-                    sw = null;
+                    using (StreamWriter sw = new StreamWriter(strFile, true))
+                    {
+                        sw.Write(t.ToShortDateString() + " " + t.ToLongTimeString() + " : " + strMessage + Environment.NewLine);
+                    }
                 }
             }
             catch (Exception)

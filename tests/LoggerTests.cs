@@ -48,7 +48,7 @@ namespace RemoteExchClient
         [Fact]
         public void WriteLogAppendsLinesWithinLogLevel()
         {
-            string file = AppDomain.CurrentDomain.BaseDirectory + "RBSExchange2007_" + DateTime.Now.ToString("yyyyMMdd") + ".log";
+            string file = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "RBSExchange2007_" + DateTime.Now.ToString("yyyyMMdd") + ".log");
             File.Delete(file);
             TextWriter stdout = Console.Out;
             StringWriter console = new StringWriter();
