@@ -67,11 +67,11 @@ namespace RemoteExchClient
             string val = "";
             try
             {
-                using (RegistryKey NOde = node.OpenSubKey(nodepath))
+                using (RegistryKey subKey = node.OpenSubKey(nodepath))
                 {
-                    // A missing subkey leaves NOde null, so GetValue throws and the catch returns the
+                    // A missing subkey leaves subKey null, so GetValue throws and the catch returns the
                     // default.
-                    val = Convert.ToString(NOde.GetValue(keyname));
+                    val = Convert.ToString(subKey.GetValue(keyname));
                 }
 
             }
